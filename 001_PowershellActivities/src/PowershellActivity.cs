@@ -3,18 +3,22 @@ using System.Activities;
 using System.Management.Automation;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+#if NETFRAMEWORK
 using System.Drawing;
 using System.Activities.Presentation;
 using System.Windows.Markup;
 using System.Windows.Controls;
+#endif
 using System.IO;
 using System.Management.Automation.Runspaces;
 
 
 namespace PowershellActivities
 {
+#if NETFRAMEWORK
     [ToolboxBitmap(typeof(PowershellActivity), "ps32.png")]
     [Designer(typeof (PSPresenter))]
+#endif
     public sealed class PowershellActivity : CodeActivity<Collection<PSObject>>
     {
         [DisplayName("Script File")]

@@ -1,10 +1,14 @@
 using System.Management.Automation.Runspaces;
 using System.Activities;
 using System.Management.Automation;
+#if NETFRAMEWORK
 using System.Activities.Presentation;
 using System.Windows.Controls;
+#endif
 using System.Dynamic;
+#if NETFRAMEWORK
 using System.Windows.Markup;
+#endif
 
 namespace PowershellActivities
 {
