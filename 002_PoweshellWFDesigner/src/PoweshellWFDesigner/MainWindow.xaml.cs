@@ -34,7 +34,9 @@ namespace PoweshellWFDesigner {
             dm.Register();
 
             //Add a couple of custom activities to the toolbox
+            toolbox.Categories[1].Add(new ToolboxItemWrapper(typeof(ForEach<>), "ForEach<T>"));
             toolbox.Categories[1].Add(new ToolboxItemWrapper(typeof(Switch<>), "Switch<T>"));
+            toolbox.Categories[1].Add(new ToolboxItemWrapper(typeof(ParallelForEach<>), "ParallelForEach<T>"));
             toolbox.Categories[2].Add(new ToolboxItemWrapper(typeof(FlowSwitch<>), "FlowSwitch<T>"));
 
             //create a new workflow empty designer
