@@ -86,7 +86,7 @@ namespace PowershellActivities
             catch(Exception ex)
             {
                 OutputContainer.Instance.AppendOutput(ex.ToString());
-                if (!ContinueOnError) throw ex;
+                if (!ContinueOnError) throw;
             }
             if (this.ShowOutput)
             {

@@ -73,9 +73,10 @@ namespace PoweshellWFDesigner
                     try
                     {
                         // Every load uses a fresh designer, and both panes are rebound to its
-                        // views.
-                        wd = new WorkflowDesigner();
-                        wd.Load(d.FileName);
+                        // views; wd takes it only once it has loaded.
+                        WorkflowDesigner loaded = new WorkflowDesigner();
+                        loaded.Load(d.FileName);
+                        wd = loaded;
                         DesignerBorder.Child = wd.View;
                         PropertyBorder.Child = wd.PropertyInspectorView;
                     }

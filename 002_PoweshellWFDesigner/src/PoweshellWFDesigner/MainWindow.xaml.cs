@@ -74,15 +74,16 @@ namespace PoweshellWFDesigner {
                 {
                     try
                     {
-                        wd = new WorkflowDesigner();
-                        wd.Load(dlg.FileName);
+                        var loaded = new WorkflowDesigner();
+                        loaded.Load(dlg.FileName);
                         //add the visual basic import refernces
 
-                        ModelService m = wd.Context.Services.GetService<System.Activities.Presentation.Services.ModelService>();
+                        ModelService m = loaded.Context.Services.GetService<System.Activities.Presentation.Services.ModelService>();
                         var root_wf = m.Root.GetCurrentValue() as System.Activities.Activity;
                         var vbset = new Microsoft.VisualBasic.Activities.VisualBasicSettings();
                         vbset.ImportReferences.Add(new Microsoft.VisualBasic.Activities.VisualBasicImportReference() { Assembly = typeof(System.Management.Automation.PSObject).Assembly.FullName, Import = typeof(System.Management.Automation.PSObject).Namespace });
                         Microsoft.VisualBasic.Activities.VisualBasic.SetSettings(root_wf, vbset);
+                        wd = loaded;
                         //add the workflow designer and property inspector to the main window
                         DesignerBorder.Child = wd.View;
                         PropertyBorder.Child = wd.PropertyInspectorView;

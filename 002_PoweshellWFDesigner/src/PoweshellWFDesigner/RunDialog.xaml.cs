@@ -67,6 +67,12 @@ namespace PoweshellWFDesigner {
 
             //close the runspace as we are done using it
             PowershellActivities.RunspaceManager.ClosePowerShellRunspace();
+            if (e.Error != null)
+            {
+                PowershellActivities.OutputContainer.Instance.AppendOutput(e.Error.ToString());
+                MessageBox.Show("Execution Failed");
+                return;
+            }
             //Indicate we are done executing
             MessageBox.Show("Exeuction Completed");
 
